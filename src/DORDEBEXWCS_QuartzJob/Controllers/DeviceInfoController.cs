@@ -1,4 +1,4 @@
-namespace AlleVel.Controllers.QuartzJob
+namespace SelnoBex.Controllers.QuartzJob
 {
     /// <summary>
     /// 设备控制器

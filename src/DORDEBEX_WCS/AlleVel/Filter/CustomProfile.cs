@@ -1,5 +1,5 @@
 using AutoMapper;
-using DORDEBEX_DTO.System;
+using DORDEBEXWCS_DTO.System;
 using DORDEBEXWCS_DTO.TaskInfo;
 using DORDEBEXWCS_Model.Models;
 using DORDEBEXWCS_QuartzJob.DTO;

@@ -1,4 +1,4 @@
-namespace SelnoBex.Controllers.System
+namespace AlleVel.Controllers.System
 {
     /// <summary>
     ///  数据字典对应的数据表

@@ -1,4 +1,4 @@
-namespace SelnoBex.Controllers.System
+namespace AlleVel.Controllers.System
 {
     /// <summary>
     /// 角色对菜单的权限

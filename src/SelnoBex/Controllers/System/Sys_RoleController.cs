@@ -1,6 +1,5 @@
-using DORDEBEXWCS_Common.WareHouseEnum;
 using DORDEBEXWCS_Core.Enums;
-using DORDEBEX_DTO.System;
+using DORDEBEXWCS_DTO.System;
 using DORDEBEXWCS_Model.Models.System;
 
 namespace AlleVel.Controllers.System

@@ -1,4 +1,4 @@
-namespace SelnoBex.Controllers.Task
+namespace AlleVel.Controllers.Task
 {
     /// <summary>
     /// 任务执行明细

@@ -1,0 +1,7 @@
+namespace DORDEBEXWCS_DTO.TaskInfo
+{
+    public class WMSTaskDTO
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+global using Microsoft.AspNetCore.Authorization;
+global using Microsoft.AspNetCore.Mvc;
+global using DORDEBEXWCS_Core;
+global using DORDEBEXWCS_Core.BaseController;
+global using DORDEBEXWCS_DTO.System;
+global using DORDEBEXWCS_ISystemServices;
+global using DORDEBEXWCS_ITaskInfoService;
+global using DORDEBEXWCS_Model.Models;
+global using DORDEBEXWCS_QuartzJob.DTO;
+global using DORDEBEXWCS_QuartzJob.Models;
+global using DORDEBEXWCS_QuartzJob.Service;
