@@ -14,7 +14,6 @@ namespace DORDEBEXWCS_Communicator
         private readonly object sync = new object();
         private TcpClient client;
         private NetworkStream stream;
-        private int pduSize;
         private ushort pduRef;
 
         public SiemensS7(string ipAddress, int port) : base(ipAddress, port)
@@ -49,9 +48,7 @@ namespace DORDEBEXWCS_Communicator
                     }
 
                     // setup communication: 1 job each way, PDU 960 asked
-                    pduSize = 240;
-                    var (param, _) = Exchange(new byte[] { 0xF0, 0x00, 0x00, 0x01, 0x00, 0x01, 0x03, 0xC0 }, Array.Empty<byte>());
-                    pduSize = param[6] << 8 | param[7];
+                    Exchange(new byte[] { 0xF0, 0x00, 0x00, 0x01, 0x00, 0x01, 0x03, 0xC0 }, Array.Empty<byte>());
                     return true;
                 }
                 catch (Exception)
@@ -73,23 +70,16 @@ namespace DORDEBEXWCS_Communicator
         public override byte[] Read(string address, int length)
         {
             ParseAddress(address, out int db, out int start, out _);
-            var result = new byte[length];
             lock (sync)
             {
                 CheckConnected();
-                int chunk = pduSize - 18;
-                for (int done = 0; done < length; done += chunk)
+                var data = ReadItem(TsByte, length, db, start * 8);
+                if (data.Length < 4 + length)
                 {
-                    int n = Math.Min(chunk, length - done);
-                    var data = ReadItem(TsByte, n, db, (start + done) * 8);
-                    if (data.Length < 4 + n)
-                    {
-                        throw new Exception("PLC返回数据长度错误");
-                    }
-                    Array.Copy(data, 4, result, done, n);
+                    throw new Exception("PLC返回数据长度错误");
                 }
+                return data[4..(4 + length)];
             }
-            return result;
         }
 
         public override bool ReadBit(string address)
@@ -113,17 +103,12 @@ namespace DORDEBEXWCS_Communicator
             lock (sync)
             {
                 CheckConnected();
-                int chunk = pduSize - 28;
-                for (int done = 0; done < data.Length; done += chunk)
-                {
-                    int n = Math.Min(chunk, data.Length - done);
-                    var item = new byte[4 + n];
-                    item[1] = 0x04;
-                    item[2] = (byte)(n * 8 >> 8);
-                    item[3] = (byte)(n * 8);
-                    Array.Copy(data, done, item, 4, n);
-                    WriteItem(TsByte, n, db, (start + done) * 8, item);
-                }
+                var item = new byte[4 + data.Length];
+                item[1] = 0x04;
+                item[2] = (byte)(data.Length * 8 >> 8);
+                item[3] = (byte)(data.Length * 8);
+                Array.Copy(data, 0, item, 4, data.Length);
+                WriteItem(TsByte, data.Length, db, start * 8, item);
             }
         }
 
