@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
 using DORDEBEXWCS_Core.BaseModel;
 using DORDEBEXWCS_Core.DB;
 
@@ -23,7 +24,7 @@ namespace DORDEBEXWCS_Core.BaseServices
             Db = db;
         }
 
-        private Type KeyType => Db.Model.FindEntityType(typeof(TEntity)).FindPrimaryKey().Properties[0].ClrType;
+        private IProperty Key => Db.Model.FindEntityType(typeof(TEntity)).FindPrimaryKey().Properties[0];
 
         public PageGridData<TEntity> GetPageData(PageDataOptions options)
         {
@@ -36,7 +37,7 @@ namespace DORDEBEXWCS_Core.BaseServices
                 object value = type.IsEnum ? Enum.Parse(type, where.Value) : Convert.ChangeType(where.Value, type);
                 query = query.Where(Expression.Lambda<Func<TEntity, bool>>(Expression.Equal(property, Expression.Constant(value, property.Type)), x));
             }
-            string key = Db.Model.FindEntityType(typeof(TEntity)).FindPrimaryKey().Properties[0].Name;
+            string key = Key.Name;
             return new PageGridData<TEntity>
             {
                 Total = query.Count(),
@@ -63,7 +64,7 @@ namespace DORDEBEXWCS_Core.BaseServices
         {
             foreach (object key in keys)
             {
-                TEntity entity = Set.Find(Convert.ChangeType(key.ToString(), KeyType));
+                TEntity entity = Set.Find(Convert.ChangeType(key.ToString(), Key.ClrType));
                 if (entity == null) return WebResponseContent.Instance.Error($"未找到数据:{key}");
                 Set.Remove(entity);
             }
