@@ -11,13 +11,14 @@ namespace DORDEBEXWCS_TaskInfoService
         public TaskFlow(int taskType)
         {
             _statusEnum = Enum.IsDefined(typeof(TaskInboundTypeEnum), taskType) ? typeof(TaskInStatusEnum) : typeof(TaskOutStatusEnum);
+            List<int> values = Enum.GetValues(_statusEnum).Cast<int>().ToList();
+            ExceptionState = values.First(x => Enum.GetName(_statusEnum, x).EndsWith("Exception"));
+            Steps = values.Where(x => x != ExceptionState).OrderBy(x => x).ToList();
         }
 
-        private IEnumerable<int> Values => Enum.GetValues(_statusEnum).Cast<int>();
+        public List<int> Steps { get; }
 
-        public List<int> Steps => Values.Where(x => x != ExceptionState).OrderBy(x => x).ToList();
-
-        public int ExceptionState => Values.First(x => Enum.GetName(_statusEnum, x).EndsWith("Exception"));
+        public int ExceptionState { get; }
 
         public string Description(int state) => _statusEnum.GetField(Enum.GetName(_statusEnum, state) ?? "")?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? state.ToString();
     }
