@@ -22,8 +22,8 @@ namespace DORDEBEXWCS_SystemServices
 
         public WebResponseContent GetLogData(GetLogParm parm)
         {
-            string path = Path.Combine(NLogHelper.LogPath, parm?.Path ?? "");
-            if (!File.Exists(path))
+            string path = Path.GetFullPath(Path.Combine(NLogHelper.LogPath, parm?.Path ?? ""));
+            if (!path.StartsWith(Path.GetFullPath(NLogHelper.LogPath) + Path.DirectorySeparatorChar) || !File.Exists(path))
             {
                 return WebResponseContent.Instance.Error("日志文件不存在");
             }

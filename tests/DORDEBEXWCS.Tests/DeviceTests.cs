@@ -51,10 +51,15 @@ namespace DORDEBEXWCS.Tests
             Assert.False((bool)(await Import(app, null))["status"]);
             JToken device = (await app.Post("api/DeviceInfo/GetDeviceProInfos")).Single();
             Assert.Equal(new[] { "DB500.0.1", "DB501.0" }, device["protocolList"].Select(x => (string)x["address"]));
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, (await app.Send("api/DeviceProtocol/GetImportData2", null, "")).StatusCode);
             await app.Send("api/DeviceProtocol/GetImportData2", null);
             Assert.Equal(2 + 17 * 14, (int)(await app.Post("api/DeviceProtocol/GetPageData", new { }))["total"]);
             await app.Send("api/DeviceProtocol/GetImportData3", null);
-            Assert.Equal(240 + 20 * 19, (int)(await app.Post("api/DeviceProtocol/GetPageData", new { }))["total"]);
+            JToken rows = (await app.Post("api/DeviceProtocol/GetPageData", new { rows = 1000 }))["rows"];
+            Assert.Equal(240 + 20 * 19, rows.Count());
+            Assert.All(rows, x => Assert.Contains((string)x["deviceProDataType"], new[] { "bool", "int", "dint", "string" }));
+            Assert.All(rows.Where(x => (int)x["deviceProDataLength"] == 20), x => Assert.Equal("string", (string)x["deviceProDataType"]));
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, (await app.Send("api/Task/WriteBrplc", null, "")).StatusCode);
             Assert.False((bool)(await app.Post("api/Task/WriteBrplc", "7"))["status"]);
         }
 
@@ -84,7 +89,7 @@ namespace DORDEBEXWCS.Tests
             Assert.Equal(new byte[] { 0, 0, 0x03, 0xED }, plc.Get(501, 0, 4));
             Assert.Equal("2001", System.Text.Encoding.ASCII.GetString(plc.Get(501, 4, 4)));
             Assert.Equal("P01", System.Text.Encoding.ASCII.GetString(plc.Get(501, 14, 3)));
-            Assert.True((bool)(await app.Post("api/Task/WriteBrplc", "7", ""))["status"]);
+            Assert.True((bool)(await app.Post("api/Task/WriteBrplc", "7"))["status"]);
             Assert.Equal(new byte[] { 0, 7 }, plc.Get(502, 0, 2));
             Assert.Contains("DB502.0 <- 00 07", written);
             plc.Stop();

@@ -15,6 +15,7 @@ namespace DORDEBEXWCS.Tests
             Assert.False((bool)(await app.Get("api/tenant/initTenantInfo?tenantName=&tenantType=0"))["status"]);
             Assert.False((bool)(await app.Get("api/tenant/initTenantInfo?tenantName=A&tenantType=1"))["status"]);
             Assert.Equal(2, (int)(await app.Post("api/tenant/GetPageData", new { }))["total"]);
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, (await app.CreateClient().GetAsync("api/tenant/initTenantInfo?tenantName=C&tenantType=0")).StatusCode);
         }
 
         [Fact]
@@ -75,6 +76,8 @@ namespace DORDEBEXWCS.Tests
             string error = files.Select(x => (string)x).First(x => x.Contains("Error"));
             Assert.Contains("SerializeJwt", (string)(await app.Post("api/dt_log/GetLogData", new { path = error }))["data"]);
             Assert.False((bool)(await app.Post("api/dt_log/GetLogData", new { path = "none.log" }))["status"]);
+            Assert.False((bool)(await app.Post("api/dt_log/GetLogData", new { path = "../DORDEBEXWCS_Core.dll" }))["status"]);
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, (await app.Send("api/dt_log/GetLogList", null, "")).StatusCode);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Net;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DORDEBEXWCS.Tests
@@ -66,13 +67,17 @@ namespace DORDEBEXWCS.Tests
         {
             using WcsApp app = new WcsApp();
             await app.Post("api/PlatformStation/AddData", new { stationCode = "1001", stationName = "入库站台" });
-            await app.Post("api/PlatformStation/AddData", new { stationCode = "1002", stationName = "出库站台" });
+            await app.Post("api/PlatformStation/AddData", new { stationCode = "1002", stationName = "出库站台", creater = "admin" });
             var page = await app.Post("api/PlatformStation/GetPageData", new { page = 1, rows = 10, wheres = new { stationCode = "1002" } });
             Assert.Equal(1, (int)page["total"]);
             var station = page["rows"][0];
             station["stationName"] = "改名";
+            ((JObject)station).Remove("creater");
+            ((JObject)station).Remove("createDate");
             Assert.True((bool)(await app.Post("api/PlatformStation/UpdateData", station))["status"]);
-            Assert.Equal("改名", (string)(await app.Post("api/PlatformStation/GetPageData", new { wheres = new { id = station["id"] } }))["rows"][0]["stationName"]);
+            JToken updated = (await app.Post("api/PlatformStation/GetPageData", new { wheres = new { id = station["id"] } }))["rows"][0];
+            Assert.Equal("改名", (string)updated["stationName"]);
+            Assert.Equal("admin", (string)updated["creater"]);
             Assert.True((bool)(await app.Post("api/PlatformStation/DelData", new[] { station["id"] }))["status"]);
             Assert.Equal(1, (int)(await app.Post("api/PlatformStation/GetPageData", new { }))["total"]);
             Assert.Equal(2, (int)(await app.Post("api/Sys_DictionaryList/GetPageData", new { wheres = new { dicId = 1 } }))["total"]);

@@ -26,7 +26,7 @@ namespace AlleVel.Controllers
         /// </summary>
         /// <param name="tenantName"></param> 
         /// <returns></returns>
-        [HttpGet, Route("initTenantInfo"), AllowAnonymous]
+        [HttpGet, Route("initTenantInfo")]
         public WebResponseContent InitTenantInfo(string tenantName, int tenantType)
         {
             return Service.InitTenantInfo(tenantName, tenantType);

@@ -56,6 +56,8 @@ namespace DORDEBEXWCS_Core.BaseServices
         {
             entity.ModifyDate = DateTime.Now;
             Set.Update(entity);
+            Db.Entry(entity).Property(x => x.Creater).IsModified = false;
+            Db.Entry(entity).Property(x => x.CreateDate).IsModified = false;
             Db.SaveChanges();
             return WebResponseContent.Instance.OK("修改成功", entity);
         }

@@ -58,7 +58,6 @@ namespace AlleVel.Controllers.Task
         }
 
         [HttpPost, HttpGet, Route("WriteBrplc")]
-        [AllowAnonymous]
         public WebResponseContent WriteBrplc([FromBody] string Nexadd)
         {
             return Service.WriteBrplc(Nexadd);

@@ -9,12 +9,12 @@ namespace SelnoBex.Controllers.Syslog
             _httpContextAccessor = httpContextAccessor;
         }
 
-        [HttpPost, Route("GetLogList"), AllowAnonymous]
+        [HttpPost, Route("GetLogList")]
         public WebResponseContent GetLogList()
         {
               return Service.GetLogList();
         }
-        [HttpPost, Route("GetLogData"), AllowAnonymous]
+        [HttpPost, Route("GetLogData")]
         public WebResponseContent GetLogData([FromBody]GetLogParm parm)
         {
               return Service.GetLogData(parm);

@@ -22,13 +22,13 @@ namespace SelnoBex.Controllers.QuartzJob
         {
         }
 
-        [HttpPost, Route("GetImportData"),AllowAnonymous]
+        [HttpPost, Route("GetImportData")]
         public WebResponseContent GetImportData(List<IFormFile> fileInput)
         {
             return Service.GetImportData(fileInput);
         }
 
-        [HttpPost, Route("GetImportData2"), AllowAnonymous]
+        [HttpPost, Route("GetImportData2")]
         public void GetImportData2()
         {
             try
@@ -212,7 +212,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (1010 + num).ToString(),
                         DeviceProDataBlock = "DB500",
                         DeviceProOffset = 2 + (30 * j),
-                        DeviceProDataType = "int",
+                        DeviceProDataType = "string",
                         DeviceProParamName = "Barcodest",
                         DeviceProDataLength = 20,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -393,7 +393,7 @@ namespace SelnoBex.Controllers.QuartzJob
 
 
         }
-        [HttpPost, Route("GetImportData3"), AllowAnonymous]
+        [HttpPost, Route("GetImportData3")]
         public void GetImportData3()
         {
             try
@@ -512,7 +512,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB601",
                         DeviceProOffset = 4 + (46 * j),
-                        DeviceProDataType = "ding",
+                        DeviceProDataType = "dint",
                         DeviceProParamName = "TaskNo",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -527,7 +527,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB601",
                         DeviceProOffset = 8 + (46 * j),
-                        DeviceProDataType = "ing",
+                        DeviceProDataType = "int",
                         DeviceProParamName = "StartPos",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -542,7 +542,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB601",
                         DeviceProOffset = 10 + (46 * j),
-                        DeviceProDataType = "ing",
+                        DeviceProDataType = "int",
                         DeviceProParamName = "EndPos",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -557,7 +557,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB601",
                         DeviceProOffset = 14 + (46 * j),
-                        DeviceProDataType = "ing",
+                        DeviceProDataType = "int",
                         DeviceProParamName = "GoodsType",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -587,7 +587,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB601",
                         DeviceProOffset = 40 + (46 * j),
-                        DeviceProDataType = "ing",
+                        DeviceProDataType = "int",
                         DeviceProParamName = "Spare1",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "ReadDeviceCommand",
@@ -635,7 +635,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j-30).ToString(),
                         DeviceProDataBlock = "DB501",
                         DeviceProOffset = 4 + (20 * j),
-                        DeviceProDataType = "ding",
+                        DeviceProDataType = "dint",
                         DeviceProParamName = "TaskNo",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "DeviceCommand",
@@ -650,7 +650,7 @@ namespace SelnoBex.Controllers.QuartzJob
                         DeviceChildCode = (2001 + j - 30).ToString(),
                         DeviceProDataBlock = "DB501",
                         DeviceProOffset = 12 + (20 * j),
-                        DeviceProDataType = "ing",
+                        DeviceProDataType = "int",
                         DeviceProParamName = "GoodsType",
                         DeviceProDataLength = 1,
                         DeviceProParamType = "DeviceCommand",
