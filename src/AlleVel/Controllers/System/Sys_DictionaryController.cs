@@ -68,20 +68,13 @@ namespace AlleVel.Controllers.System
                     }
                 }
 
-                var dicList = dicNos.ToList();
                 if (dicNos.Where(x => !cacheDicNos.Contains(x)).Count() > 0)
                 {
                     string framworkdics = AppSettings.Configuration["dics"];
                     if (!string.IsNullOrEmpty(framworkdics))
                     {
-                        List<string> tempList = new List<string>();
                         List<string> dics = framworkdics.Split(',').ToList();
                         foreach (string key in dics)
-                        {
-                            dicList.Remove(key);
-                            tempList.Add(key);
-                        }
-                        foreach (string key in tempList)
                         {
                             var vueDataSourceDTO = GetVueDictionary(key.Trim());
                             if (vueDataSourceDTO != null)
@@ -133,7 +126,6 @@ namespace AlleVel.Controllers.System
                         var deviceList = new List<object>();
                         Type deviceStatus = typeof(DeviceStatusEnum);
                         List<int> deviceStatusValues = Enum.GetValues(deviceStatus).Cast<int>().ToList();
-                        int deviceStatusIndex = 0;
                         foreach (int item in deviceStatusValues)
                         {
                             FieldInfo field = deviceStatus.GetField(((DeviceStatusEnum)item).ToString());
@@ -146,7 +138,6 @@ namespace AlleVel.Controllers.System
                             {
                                 deviceList.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-                            deviceStatusIndex++;
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
@@ -157,9 +148,7 @@ namespace AlleVel.Controllers.System
                         break;
                     case "taskState":
                         var taskstatelist = new List<object>();
-                        Type taskStates = typeof(TaskInStatusEnum);
                         List<int> taskStateValues = Enum.GetValues(typeof(TaskInStatusEnum)).Cast<int>().ToList();
-                        int taskStateindex = 0;
                         foreach (int item in taskStateValues)
                         {
                             FieldInfo taskStatefield = typeof(TaskInStatusEnum).GetField(((TaskInStatusEnum)item).ToString());
@@ -172,13 +161,9 @@ namespace AlleVel.Controllers.System
                             {
                                 taskstatelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            taskStateindex++;
                         }
 
-                        Type outstateType = typeof(TaskOutStatusEnum);
                         List<int> outstateValues = Enum.GetValues(typeof(TaskOutStatusEnum)).Cast<int>().ToList();
-                        int outStateIndex = 0;
                         foreach (int item in outstateValues)
                         {
                             FieldInfo taskTypefield = typeof(TaskOutStatusEnum).GetField(((TaskOutStatusEnum)item).ToString());
@@ -191,8 +176,6 @@ namespace AlleVel.Controllers.System
                             {
                                 taskstatelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            outStateIndex++;
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
@@ -203,9 +186,7 @@ namespace AlleVel.Controllers.System
                         break;
                     case "taskType":
                         var taskTypelist = new List<object>();
-                        Type inType = typeof(TaskInboundTypeEnum);
                         List<int> inValues = Enum.GetValues(typeof(TaskInboundTypeEnum)).Cast<int>().ToList();
-                        int intTypeIndex = 0;
                         foreach (int item in inValues)
                         {
                             FieldInfo taskTypefield = typeof(TaskInboundTypeEnum).GetField(((TaskInboundTypeEnum)item).ToString());
@@ -218,13 +199,9 @@ namespace AlleVel.Controllers.System
                             {
                                 taskTypelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            intTypeIndex++;
                         }
 
-                        Type outType = typeof(TaskOutboundTypeEnum);
                         List<int> outValues = Enum.GetValues(typeof(TaskOutboundTypeEnum)).Cast<int>().ToList();
-                        int outTypeIndex = 0;
                         foreach (int item in outValues)
                         {
                             FieldInfo taskTypefield = typeof(TaskOutboundTypeEnum).GetField(((TaskOutboundTypeEnum)item).ToString());
@@ -237,13 +214,9 @@ namespace AlleVel.Controllers.System
                             {
                                 taskTypelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            outTypeIndex++;
                         }
 
-                        Type relocationTypeType = typeof(TaskRelocationTypeEnum);
                         List<int> relocationTypeValues = Enum.GetValues(typeof(TaskRelocationTypeEnum)).Cast<int>().ToList();
-                        int relocationTypeIndex = 0;
                         foreach (int item in relocationTypeValues)
                         {
                             FieldInfo taskTypefield = typeof(TaskRelocationTypeEnum).GetField(((TaskRelocationTypeEnum)item).ToString());
@@ -256,13 +229,9 @@ namespace AlleVel.Controllers.System
                             {
                                 taskTypelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            relocationTypeIndex++;
                         }
 
-                        Type otherTypeType = typeof(TaskOtherTypeEnum);
                         List<int> otherTypeValues = Enum.GetValues(typeof(TaskOtherTypeEnum)).Cast<int>().ToList();
-                        int otherTypeIndex = 0;
                         foreach (int item in otherTypeValues)
                         {
                             FieldInfo taskTypefield = typeof(TaskOtherTypeEnum).GetField(((TaskOtherTypeEnum)item).ToString());
@@ -275,8 +244,6 @@ namespace AlleVel.Controllers.System
                             {
                                 taskTypelist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-
-                            otherTypeIndex++;
                         }
 
                         vueDictionaryDTO = new VueDictionaryDTO
@@ -292,56 +259,53 @@ namespace AlleVel.Controllers.System
                         var communicatorPath = Path.Combine(dlls1, "DORDEBEXWCS_Communicator.dll");
                         Assembly assembly = Assembly.LoadFrom(communicatorPath);
                         List<Type> objs = assembly.GetTypes().Where(x => type1.IsAssignableFrom(x) && !x.IsAbstract && !x.IsInterface).ToList();
-                        var j = new List<object>();
+                        var plcTypeList = new List<object>();
                         foreach (Type item in objs)
                         {
                             var des = item.GetCustomAttribute<DescriptionAttribute>();
                             if (des != null)
                             {
-                                j.Add(new { label = item.Name, value = des.Description });
+                                plcTypeList.Add(new { label = item.Name, value = des.Description });
                             }
                             else
                             {
-                                j.Add(new { label = item.Name, value = item.Name });
+                                plcTypeList.Add(new { label = item.Name, value = item.Name });
                             }
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
                             DicNo = key,
                             Config = "",
-                            Data = j
+                            Data = plcTypeList
                         };
                         break;
                     case "deviceType":
                         var type2 = typeof(IDevice);
-                        var dlls2 = AppContext.BaseDirectory;
                         var quartzjob = Assembly.GetAssembly(type2);
                         List<Type> iobjs = quartzjob.GetTypes().Where(x => type2.IsAssignableFrom(x) && !x.IsAbstract && !x.IsInterface).ToList();
-                        var j1 = new List<object>();
+                        var deviceTypeList = new List<object>();
                         foreach (Type item in iobjs)
                         {
                             var des = item.GetCustomAttribute<DescriptionAttribute>();
                             if (des != null)
                             {
-                                j1.Add(new { label = item.Name, value = des.Description });
+                                deviceTypeList.Add(new { label = item.Name, value = des.Description });
                             }
                             else
                             {
-                                j1.Add(new { label = item.Name, value = item.Name });
+                                deviceTypeList.Add(new { label = item.Name, value = item.Name });
                             }
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
                             DicNo = key,
                             Config = "",
-                            Data = j1
+                            Data = deviceTypeList
                         };
                         break;
                     case "inOutType":
                         var typelist = new List<object>();
-                        Type type3 = typeof(RouterInOutType);
                         List<int> values = Enum.GetValues(typeof(RouterInOutType)).Cast<int>().ToList();
-                        int typeIndex = 0;
                         foreach (int value in values)
                         {
                             FieldInfo field = typeof(RouterInOutType).GetField(((RouterInOutType)value).ToString());
@@ -354,7 +318,6 @@ namespace AlleVel.Controllers.System
                             {
                                 typelist.Add(new { label = value.ToString(), value = value.ToString() });
                             }
-                            typeIndex++;
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
@@ -365,9 +328,7 @@ namespace AlleVel.Controllers.System
                         break;
                     case "PlatformStationEnum":
                         var platformStationlist = new List<object>();
-                        Type platformStationType = typeof(PlatformStationEnum);
                         List<int> platformStationValues = Enum.GetValues(typeof(PlatformStationEnum)).Cast<int>().ToList();
-                        int platformStationTypeIndex = 0;
                         foreach (int item in platformStationValues)
                         {
                             FieldInfo platformStationField = typeof(PlatformStationEnum).GetField(((PlatformStationEnum)item).ToString());
@@ -380,7 +341,6 @@ namespace AlleVel.Controllers.System
                             {
                                 platformStationlist.Add(new { label = item.ToString(), value = item.ToString() });
                             }
-                            platformStationTypeIndex++;
                         }
                         vueDictionaryDTO = new VueDictionaryDTO
                         {
